@@ -106,7 +106,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
             {
                 throw lpwEx;
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 throw new LinkedPartException(ex.Message, ex);
             }

@@ -156,7 +156,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
             // it does not use the file system directly.
             if (String.IsNullOrEmpty(GetLpFullPath(lpFullPath)))
             {
-                throw new LinkedPartException(string.Format(Resources.FileNotFound, lpFullPath));
+                throw new LinkedPartException(string.Format(Resources.FileNotFound, lpFullPath, _linkedPartFilesDir));
             }
             Node lpInfo = null;
             // read lpt file
@@ -330,7 +330,8 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
             // placed copies.
             if (IsEmptyLinkedPart(orig))
             {
-                Logger.Instance.Info(string.Format(Resources.LphBlankChildMsg, string.Empty, orig.DisplayName));
+                Logger.Instance.Info(string.Format(Resources.LphBlankChildMsg, string.Empty,
+                    Canvas.GetLeft(orig), Canvas.GetTop(orig), orig.Width, orig.Height));
                 return false;
             }
             
@@ -423,7 +424,8 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
                             {
                                 parentLpName = (gcParent as GroupComponent).DisplayName;
                             }
-                            Logger.Instance.Info(string.Format(Resources.LphBlankChildMsg, parentLpName, orig.DisplayName));
+                            Logger.Instance.Info(string.Format(Resources.LphBlankChildMsg, parentLpName,
+                                Canvas.GetLeft(orig), Canvas.GetTop(orig), orig.Width, orig.Height));
                             child = new Node(lpName, false);                            
                         }
 
@@ -481,7 +483,8 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
                     else
                     {
                         var parentLpName = string.Empty;
-                        Logger.Instance.Info(string.Format(Resources.LphBlankChildMsg, parentLpName, orig.DisplayName));
+                        Logger.Instance.Info(string.Format(Resources.LphBlankChildMsg, parentLpName,
+                            Canvas.GetLeft(orig), Canvas.GetTop(orig), orig.Width, orig.Height));
                         needsUpdate = false;
                     }
                 }

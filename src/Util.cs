@@ -183,7 +183,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
                     maximumDirLen = Math.Max(maximumDirLen, directories[0].Length);
                 }
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 Logger.Instance.Error(ex.Message, ex);
             }
