@@ -236,10 +236,12 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Builder.Designer.Component
     }
 
     /// <summary>
-    /// A group of components, fitted around them.
+    /// A group of components, fitted around them. Resizing the group scales what it holds.
     /// </summary>
     public class GroupComponent : Canvas, IGroup
     {
+        private bool fitting;
+
         public object Information { get; set; }
 
         public string DisplayName { get; set; }
@@ -262,8 +264,9 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Builder.Designer.Component
                 elements.Add(element);
                 left = Math.Min(left, Position(GetLeft(element)));
                 top = Math.Min(top, Position(GetTop(element)));
-                right = Math.Max(right, Position(GetLeft(element)) + Length(element.Width, element.ActualWidth));
-                bottom = Math.Max(bottom, Position(GetTop(element)) + Length(element.Height, element.ActualHeight));
+                element.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+                right = Math.Max(right, Position(GetLeft(element)) + Length(element.Width, element.DesiredSize.Width));
+                bottom = Math.Max(bottom, Position(GetTop(element)) + Length(element.Height, element.DesiredSize.Height));
             }
 
             if (elements.Count == 0)
@@ -280,8 +283,10 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Builder.Designer.Component
 
             SetLeft(this, left);
             SetTop(this, top);
+            this.fitting = true;
             this.Width = right - left;
             this.Height = bottom - top;
+            this.fitting = false;
         }
 
         /// <summary>
@@ -316,6 +321,34 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Builder.Designer.Component
             int index = this.Children.IndexOf(oldComponent);
             this.Children.RemoveAt(index);
             this.Children.Insert(index, newComponent);
+        }
+
+        /// <summary>
+        /// A width or height changed from one set value to another scales the children on that axis.
+        /// </summary>
+        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+            bool horizontal = e.Property == WidthProperty;
+            if (!this.fitting && (horizontal || e.Property == HeightProperty) && (double)e.OldValue > 0 && (double)e.NewValue > 0)
+            {
+                double ratio = (double)e.NewValue / (double)e.OldValue;
+                DependencyProperty position = horizontal ? LeftProperty : TopProperty;
+                DependencyProperty length = horizontal ? WidthProperty : HeightProperty;
+                foreach (UIElement element in this.Children)
+                {
+                    Scale(element, position, ratio);
+                    Scale(element, length, ratio);
+                }
+            }
+        }
+
+        private static void Scale(UIElement element, DependencyProperty property, double ratio)
+        {
+            if (!double.IsNaN((double)element.GetValue(property)))
+            {
+                element.SetValue(property, (double)element.GetValue(property) * ratio);
+            }
         }
 
         private static double Position(double value)

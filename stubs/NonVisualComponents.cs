@@ -4,6 +4,7 @@
 namespace Welbetor.IA.iPCS.Platform.View.Graphic.DataLink.DataModel
 {
     using System.Collections.Generic;
+    using System.ComponentModel;
 
     /// <summary>
     /// The conditions of a modifier.
@@ -12,6 +13,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.DataLink.DataModel
     {
         private readonly List<string> conditions = new List<string>();
 
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
         public List<string> Conditions
         {
             get { return this.conditions; }
@@ -23,14 +25,9 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.DataLink.DataModel
     /// </summary>
     public class DataLinkModifier
     {
-        private readonly Modifier modifier = new Modifier();
-
         public string Name { get; set; }
 
-        public Modifier Modifier
-        {
-            get { return this.modifier; }
-        }
+        public Modifier Modifier { get; set; } = new Modifier();
 
         public Modifier GroupModifier { get; set; }
     }
@@ -109,6 +106,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.GenericName.Common
 {
     using System;
     using System.Collections.Generic;
+    using System.ComponentModel;
 
     public static class GenericNameSettings
     {
@@ -167,6 +165,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.GenericName.Common
 
         public string Comment { get; set; }
 
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
         public List<GNBinding> Bindings
         {
             get { return this.bindings; }
@@ -184,6 +183,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.GenericName
 {
     using System;
     using System.Collections.Generic;
+    using System.ComponentModel;
     using System.Windows;
     using System.Windows.Controls;
     using Welbetor.IA.iPCS.Platform.View.Graphic.Builder.Designer.Component;
@@ -196,6 +196,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.GenericName
     {
         private readonly List<BindingSet> bindingSets = new List<BindingSet>();
 
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
         public List<BindingSet> BindingSets
         {
             get { return this.bindingSets; }

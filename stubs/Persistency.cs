@@ -161,7 +161,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.Persistency.FileAccessor
                 {
                     using (FileStream stream = new FileStream(file.FilePath, FileMode.Open, FileAccess.Read, file.Share))
                     {
-                        file.MainCanvas = (Canvas)XamlReader.Load(stream);
+                        file.MainCanvas = XamlReader.Load(stream) as Canvas;
                     }
                 });
                 file.FileUpdateResult = new GrUpdateResult
