@@ -43,7 +43,8 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
             {
                 if (element is GroupComponent)
                 {
-                    this.UpdateGUID(element as GroupComponent);
+                    // A nested group works on a cache of its own, so this group's cache is kept.
+                    new ConnectionPointUpdater().UpdateGUID(element as GroupComponent);
                 }
                 else
                 {

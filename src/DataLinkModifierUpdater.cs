@@ -45,8 +45,8 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
         }
 
         /// <summary>
-        /// Dereferencing mod.Modifier comes before the null check on mod, so an entry with a null
-        /// Modifier makes this throw.
+        /// A null entry, or an entry with a null Modifier or GroupModifier, counts as having no
+        /// conditions there.
         /// </summary>
         private bool HasUserUpdatedModifiers(GroupComponent linkPart, out DataLinkModifiers mods)
         {
@@ -60,7 +60,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
                 foreach (DataLinkModifier mod in mods)
                 {
                     // If there are conditions
-                    if (mod.Modifier.Conditions.Count > 0)
+                    if (mod != null && mod.Modifier != null && mod.Modifier.Conditions.Count > 0)
                     {
                         userHasUpdatedModifiers = true;
                         break;

@@ -232,8 +232,11 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
                     retval = RollBack(bkFileObj, origPath);
                 }
 
-                // The backup is deleted on rollback too, even when RollBack returned false.
-                fileAccessor.Remove(bkFileObj); //always delete backup file
+                // A failed rollback keeps the backup, which then holds the only copy of the content.
+                if (retval)
+                {
+                    fileAccessor.Remove(bkFileObj);
+                }
             }
             catch (System.Exception)
             {
@@ -268,7 +271,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
                                               FileShare.ReadWrite);
 
                 // The original is removed before the copy, so if the copy fails the original is
-                // gone and the backup is removed by the caller next.
+                // gone and the caller keeps the backup.
                 fileAccessor.Remove(origFileObj);
 
                 fileAccessor.Close(origFileObj);

@@ -23,7 +23,8 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
         public void Update(LinkedPartUpdaterData data)
         {
             //Extract generic name from the original linked part and put it in a dictionary for easy retrieval later
-            IDictionary<string, GenericName.GenericName> genericNameDictionary = new Dictionary<string, GenericName.GenericName>();
+            IDictionary<string, GenericName.GenericName> genericNameDictionary = new Dictionary<string, GenericName.GenericName>(
+                GenericNameSettings.CaseSensitive ? StringComparer.Ordinal : StringComparer.OrdinalIgnoreCase);
             this.CreateGenericNamesTable(data.OriginalLinkedPart, genericNameDictionary);
 
             //Extract components that have generic name from the new linked part

@@ -54,34 +54,35 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
                 designer = CreateDummyDesigner(clonedPanel);
             }
 
-            // designer is set only when the copy has no designer, which a new copy is expected not
-            // to have; otherwise this line would pass null.
-            BitmapSource newBitmap = GetImageSourceFromVisual(designer.Surface, clonedPanel);
-            
             bool retstatus = true;
+            try
+            {
+                // designer is set only when the copy has no designer, which a new copy is expected not
+                // to have; otherwise this line would pass null.
+                BitmapSource newBitmap = GetImageSourceFromVisual(designer.Surface, clonedPanel);
 
-            //we are done, save the icon file to disk
-            if (newBitmap == null)
-            {
-                //no visual content, so delete existing icon (if any)
-                retstatus = DeleteExistingIcon(lpFullPathName.LocalPath);
+                //we are done, save the icon file to disk
+                if (newBitmap == null)
+                {
+                    //no visual content, so delete existing icon (if any)
+                    retstatus = DeleteExistingIcon(lpFullPathName.LocalPath);
+                }
+                else
+                {
+                    //save icon
+                    SaveIconFile(lpFullPathName.LocalPath, newBitmap);
+                }
             }
-            else
+            finally
             {
-                //save icon
-                SaveIconFile(lpFullPathName.LocalPath, newBitmap);
+                //clean up dummy designer, also when saving the icon fails
+                if (designer != null)
+                {
+                    RemoveDummyDesigner(designer, clonedPanel);
+                    designer = null;
+                }
+                GroupComponentHelper.Dispose(clonedPanel);
             }
-
-            //clean up dummy designer
-            if (designer != null)
-            {
-                RemoveDummyDesigner(designer, clonedPanel);
-                designer = null;
-                clonedPanel = null;
-            }
-            // After the dummy designer is removed clonedPanel has already been set to null, so
-            // this call gets null in that case.
-            GroupComponentHelper.Dispose(clonedPanel);
             return retstatus;
         }
 

@@ -24,6 +24,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
         private FunctionLinkControl currentFLC = null;
         private Panel rootPanel = null;
         private bool initialized = false;
+        private bool temporaryDlcCreated = false;
         /// <summary>
         /// Name given to the temporary DataLinkComponent created for a linked part root panel
         /// without one.
@@ -147,6 +148,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
             rootPanel.Children.Add(newDLC);
             rootPanel.Children.Add(currentGNC);
             rootPanel.Children.Add(currentFLC);
+            this.temporaryDlcCreated = true;
         }
         /// <summary>
         /// Detaches the temporary components and unlinks them so the panel no longer references
@@ -162,6 +164,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
             currentFLC.SetGenericNameComponent(null);
 
             currentListDLC[0] = null;
+            this.temporaryDlcCreated = false;
         }
 
         /// <summary>
@@ -196,9 +199,6 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
                         {
                             currentFLC = childElement as FunctionLinkControl;
                             FunctionLinkControl.SetFunctionLink(rootPanel, currentFLC);
-                            // Uses the GenericNameComponent found so far, which is null if that
-                            // component comes later in the child order.
-                            currentFLC.SetGenericNameComponent(currentGNC);
                         }
                     }
                     catch (System.Reflection.AmbiguousMatchException ambigEx)
@@ -211,6 +211,12 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
                     }
                 }
             }
+
+            // Linked after the search, so a GenericNameComponent later in the child order is used too.
+            if (currentFLC != null)
+            {
+                currentFLC.SetGenericNameComponent(currentGNC);
+            }
         }
 		
         /// <summary>
@@ -218,9 +224,9 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
         /// </summary>
         private void ClearComponentList()
         {
-            // Temporary components are removed only after initialization, so the call at the start
-            // of the first build does not touch them.
-            if (this.IsRootPanelLinkedPart && initialized)
+            // Only temporary components that CreateTemporaryDLC added are removed, and only once;
+            // a panel's own components stay in it.
+            if (this.temporaryDlcCreated)
             {
                 CleanupTemporaryDlc(rootPanel);
             }

@@ -40,14 +40,14 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
                 {
                     double currentLeft = Canvas.GetLeft(parentGC);
                     double currentTop = Canvas.GetTop(parentGC);
-                // For legacy groups the render transform is removed first, and the offset it had
-                // about the centre is added to left and top to keep the group in place.
+                // For legacy groups the offset that the render transform has about the centre is
+                // added to left and top to keep the group in place, and the transform is then removed.
                 if (isLegacy) //if group is legacy, an additional offset added to calculate the adjusted L/T
                 {
-                    //Remove render transform and RenderTransform Components to get the right initial values as left and top
-                    parentGC.SetValue(UIElement.RenderTransformProperty, DependencyProperty.UnsetValue);
                     Point offset = TransformsHelper.CalculateTransformAdjustment(new Size(parentGC.Width, parentGC.Height),
                         new Point(0.5, 0.5), parentGC.RenderTransform, Transform.Identity);
+                    //Remove render transform and RenderTransform Components to get the right initial values as left and top
+                    parentGC.SetValue(UIElement.RenderTransformProperty, DependencyProperty.UnsetValue);
                     currentLeft += offset.X;
                     currentTop += offset.Y;
                 }

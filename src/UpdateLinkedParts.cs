@@ -125,10 +125,12 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
             // save . In the mean time create a backup of the original.         
             if (needsSaving)
             {
-                // Writing with backup true returns the backup path. Dictionary.Add throws if this
-                // EDF is updated again before its previous update is committed or rolled back.
-                var backupFile = FileIO.WritePanel(edfGraphicFile, mainWindow, true);
-                graphicFileDictionary.Add(edfGraphicFile, backupFile);          
+                // Writing with backup true returns the backup path. An EDF updated again before its
+                // previous update is committed or rolled back keeps that first backup.
+                var hasBackup = graphicFileDictionary.ContainsKey(edfGraphicFile);
+                var backupFile = FileIO.WritePanel(edfGraphicFile, mainWindow, !hasBackup);
+                if (!hasBackup)
+                    graphicFileDictionary.Add(edfGraphicFile, backupFile);          
             }
             // cleanup
             TypeDescriptor.Refresh(mainWindow);

@@ -154,10 +154,9 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
             if ((maxLpDirLen + linkedPartFilename.Length) > MaximumFilenameLength)
             {
                 string extension = Path.GetExtension(linkedPartFilename);
-                // If the deepest directory is already near the limit, targetLen becomes negative
-                // and Substring throws ArgumentOutOfRangeException. It also throws when the stem
-                // is shorter than targetLen.
-                int targetLen = MaximumFilenameLength - (maxLpDirLen + extension.Length + "*.".Length);
+                // If the deepest directory is already near the limit, the stem is dropped and the
+                // pattern is "*" and the extension; the exact name is checked on the matches.
+                int targetLen = Math.Max(0, MaximumFilenameLength - (maxLpDirLen + extension.Length + "*.".Length));
                 logicalLinkedPartFilename = string.Format(
                     "{0}*{1}",
                     Path.GetFileNameWithoutExtension(linkedPartFilename).Substring(0, targetLen),
