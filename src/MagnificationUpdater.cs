@@ -72,13 +72,11 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
         /// <param name="data">LinkedPartUpdaterData parameter</param>
         public void Update(LinkedPartUpdaterData data)
         {
-            // The original part and its info are passed first to ApplyLinkedPartMagnification,
-            // whose parameter names are the other way round; its body resizes the updated part to
-            // match the original's enlargement.
+            // The updated part is resized to match the original's enlargement.
             GroupComponent gcOriginal = data.OriginalLinkedPart;
             //Replacement / Quoted LinkedPart
             GroupComponent gcQuoted = data.UpdatedLinkedPart;
-            LinkedPartInformation quotedLinkedPartInfo = gcOriginal.Information as LinkedPartInformation;
+            LinkedPartInformation originalLinkedPartInfo = gcOriginal.Information as LinkedPartInformation;
             // Read before the part is regrouped, since regrouping can recompute the group's
             // position; NaN means no position was set and it is then left alone.
             double leftValue = Canvas.GetLeft(gcOriginal);
@@ -86,7 +84,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
             try
             {
                 //Firstly, apply magnification / resize of Original LinkedPart to Quoted/Replacement LinkedPart
-                this.ApplyLinkedPartMagnification(gcOriginal, quotedLinkedPartInfo, gcQuoted);
+                this.ApplyLinkedPartMagnification(gcOriginal, originalLinkedPartInfo, gcQuoted);
 
                 //Secondly, regroup Quoted/Replacement LinkedPart and place it at the location of Original LinkedPart
                 List<UIElement> gcComponent = GroupComponentHelper.GetAllComponentsOnGroupComponent(gcQuoted);
@@ -113,85 +111,85 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
         }
         #endregion
 
-        private void ApplyLinkedPartMagnification(GroupComponent gcQuoted, LinkedPartInformation quotedLinkedPartInfo, GroupComponent gcOriginal)
+        private void ApplyLinkedPartMagnification(GroupComponent gcOriginal, LinkedPartInformation originalLinkedPartInfo, GroupComponent gcQuoted)
         {
             // Skipped entirely when any nested element, including a hosted WinForms control,
             // carries CancelResizeAttribute.
-            if (!ContainsAttribute(gcOriginal, new CancelResizeAttribute()))
+            if (!ContainsAttribute(gcQuoted, new CancelResizeAttribute()))
             {
-                string lpAfterMagnification = quotedLinkedPartInfo.Name;
-                string lpOriginal = ComponentProperties.GetName(gcQuoted);
-                double width = gcOriginal.Width;
-                double height = gcOriginal.Height;
+                string lpAfterMagnification = originalLinkedPartInfo.Name;
+                string lpOriginal = ComponentProperties.GetName(gcOriginal);
+                double width = gcQuoted.Width;
+                double height = gcQuoted.Height;
                 double yratio = 1.0;
                 double xratio = 1.0;
                 // Ratio is current size over stored original size; example: original height 100
                 // enlarged to 150 gives 1.5. Near-equal sizes keep 1.0.
-                if (AreLengthEqual(gcQuoted.Height, quotedLinkedPartInfo.OriginalHeight))
+                if (AreLengthEqual(gcOriginal.Height, originalLinkedPartInfo.OriginalHeight))
                 {//No movement on height if the same size
                     yratio = 1.0;
                 }
                 else
                 {
-                    yratio = gcQuoted.Height / quotedLinkedPartInfo.OriginalHeight;
+                    yratio = gcOriginal.Height / originalLinkedPartInfo.OriginalHeight;
                 }
-                if (AreLengthEqual(gcQuoted.Width, quotedLinkedPartInfo.OriginalWidth))
+                if (AreLengthEqual(gcOriginal.Width, originalLinkedPartInfo.OriginalWidth))
                 {//No movement on width if the same size
                     xratio = 1.0;
                 }
                 else
                 {
-                    xratio = gcQuoted.Width / quotedLinkedPartInfo.OriginalWidth;
+                    xratio = gcOriginal.Width / originalLinkedPartInfo.OriginalWidth;
                 }
                 // Set before resizing so child SizeChanged events reposition transformed children;
                 // cleared in finally even when resizing fails.
-                SetUpdatingMagnification(gcOriginal, true);
+                SetUpdatingMagnification(gcQuoted, true);
                 try
                 {
                     // Without the ratio attribute, width and height scale independently. Parts
                     // that keep their aspect ratio are scaled by the height ratio on both axes.
-                    if (!DesignerHelper.ContainsAttribute(gcOriginal, new AutomaticResizeBasedOnRatioAttribute()))
+                    if (!DesignerHelper.ContainsAttribute(gcQuoted, new AutomaticResizeBasedOnRatioAttribute()))
                     {
-                        gcOriginal.Height = height * yratio;
-                        gcOriginal.Width = width * xratio;
-                        gcOriginal.UpdateLayout();
+                        gcQuoted.Height = height * yratio;
+                        gcQuoted.Width = width * xratio;
+                        gcQuoted.UpdateLayout();
                     }
-                    else if (DesignerHelper.ContainsAttribute(gcQuoted, new AutomaticResizeBasedOnRatioAttribute()))
+                    else if (DesignerHelper.ContainsAttribute(gcOriginal, new AutomaticResizeBasedOnRatioAttribute()))
                     {
-                        gcOriginal.Height = height * yratio;
-                        gcOriginal.Width = width * yratio;
-                        gcOriginal.UpdateLayout();
+                        gcQuoted.Height = height * yratio;
+                        gcQuoted.Width = width * yratio;
+                        gcQuoted.UpdateLayout();
                     }
                     else
                     {
                         // Applied in two passes, first by the height ratio and then by the width
                         // ratio, each followed by a layout pass; the final size uses the width
                         // ratio.
-                        gcOriginal.Height = height * yratio;
-                        gcOriginal.Width = width * yratio;
-                        gcOriginal.UpdateLayout();
-                        gcOriginal.Height = height * xratio;
-                        gcOriginal.Width = width * xratio;
-                        gcOriginal.UpdateLayout();
+                        gcQuoted.Height = height * yratio;
+                        gcQuoted.Width = width * yratio;
+                        gcQuoted.UpdateLayout();
+                        gcQuoted.Height = height * xratio;
+                        gcQuoted.Width = width * xratio;
+                        gcQuoted.UpdateLayout();
                     }
                 }
                 catch (ArgumentOutOfRangeException)
                 {
-                    gcOriginal.Height = height;
-                    gcOriginal.Width = width;
-                    gcOriginal.UpdateLayout();
+                    gcQuoted.Height = height;
+                    gcQuoted.Width = width;
+                    gcQuoted.UpdateLayout();
                     throw new LinkedPartWarningException(string.Format(Resources.MagnificationFailedMsg, lpAfterMagnification, lpOriginal));
                 }
                 catch (ArgumentException)
                 {
-                    gcOriginal.Height = height;
-                    gcOriginal.Width = width;
-                    gcOriginal.UpdateLayout();
+                    gcQuoted.Height = height;
+                    gcQuoted.Width = width;
+                    gcQuoted.UpdateLayout();
                     throw new LinkedPartWarningException(string.Format(Resources.MagnificationFailedMsg, lpAfterMagnification, lpOriginal));
                 }
                 finally
                 {
-                    SetUpdatingMagnification(gcOriginal, false);
+                    SetUpdatingMagnification(gcQuoted, false);
                 }
             }
         }
