@@ -149,15 +149,14 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
         }
 
         /// <summary>
-        /// The value is written to the first argument only when the second argument holds a local
-        /// value. Inherited, styled or default values are not copied. The first argument is the
-        /// updated part and the second is the original.
+        /// The value is written to the updated part only when the original holds a local value.
+        /// Inherited, styled or default values are not copied.
         /// </summary>
-        private void SetDependencyPropertyValue(DependencyObject original, DependencyObject quoted, DependencyProperty property, object value)
+        private void SetDependencyPropertyValue(DependencyObject updated, DependencyObject original, DependencyProperty property, object value)
         {
-            if (DependencyPropertyHelper.GetValueSource(quoted, property).BaseValueSource == BaseValueSource.Local)
+            if (DependencyPropertyHelper.GetValueSource(original, property).BaseValueSource == BaseValueSource.Local)
             {
-                original.SetValue(property, value);
+                updated.SetValue(property, value);
             }
         }
     }
