@@ -32,7 +32,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
                 LinkedPartInformation lpInfo = linkedPart.Information as LinkedPartInformation;
                 if (lpInfo != null)
                 {
-                    string fullPath = lpInfo.Name;
+                    string lpName = lpInfo.Name;
                     Dictionary<string, bool> lpCache = null;
                     if (!this.linkedPartInContainerCache.TryGetValue(containerType, out lpCache))
                     {
@@ -42,13 +42,13 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
 
                     // The first result for a name is kept for the life of this helper, so later
                     // changes to the same linked part are not rechecked.
-                    if (!lpCache.TryGetValue(fullPath, out retValue))
+                    if (!lpCache.TryGetValue(lpName, out retValue))
                     {
                         if (this.CheckUnsupportedComponent(linkedPart, containerType))
                         {
                             retValue = true;
                         }
-                        lpCache.Add(fullPath, retValue);
+                        lpCache.Add(lpName, retValue);
                     }
                 }
             }

@@ -25,13 +25,13 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
         /// <summary>
         /// Starting capacity of the master cache only; it does not limit the number of entries.
         /// </summary>
-        private const int MinLinkParts = 150;
+        private const int InitialLpCacheCapacity = 150;
         /// <summary>
         /// Stays null until the first lookup scans the folder. ClearCache resets it, so files added
         /// later are found only after a clear.
         /// </summary>
         private string[] linkedPartFilenames;
-        private Dictionary<string, GroupComponent> _lpCache = new Dictionary<string, GroupComponent>(MinLinkParts);
+        private Dictionary<string, GroupComponent> _lpCache = new Dictionary<string, GroupComponent>(InitialLpCacheCapacity);
         private string _linkedPartFilesDir = string.Empty;
         #endregion DATA MEMBERS
 
@@ -90,9 +90,9 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
                                        "*" + FileExtensions.LPT,
                                        SearchOption.AllDirectories);
             }
-            catch (IOException positionException)
+            catch (IOException ioe)
             {
-                throw new LinkedPartException(positionException.Message, positionException);
+                throw new LinkedPartException(ioe.Message, ioe);
             }
             catch (ArgumentException ex)
             {
