@@ -22,11 +22,11 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
         public static readonly string LpMagnification = "Magnification";
         public static readonly string LpOriginalHeight = "OriginalHeight";
         /// <summary>
-        /// Both namespace values are computed in the static constructor from the
+        /// The element name and its namespace are computed in the static constructor from the
         /// LinkedPartInformation type, so a rename or move of that type changes what the reader
         /// matches.
         /// </summary>
-        public static readonly string LinkedPartNamespace;
+        public static readonly string LinkedPartElementName;
         public static readonly string LinkedPartNamespaceURI;
         public static readonly string LinkedpartRootElement = "GroupComponent";
         #endregion
@@ -40,7 +40,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
         static LinkedPartInfoReader()
         {
             Type t = typeof(LinkedPartInformation);
-            LinkedPartNamespace = t.Name;
+            LinkedPartElementName = t.Name;
             LinkedPartNamespaceURI = "clr-namespace:" + t.Namespace + ";assembly=" + t.Assembly.GetName().Name;
         }        
         #endregion
@@ -62,7 +62,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
                 {
                     using (XmlReader reader = XmlReader.Create(xamlURI))
                     {
-                        if (reader.ReadToFollowing(LinkedPartNamespace, LinkedPartNamespaceURI))
+                        if (reader.ReadToFollowing(LinkedPartElementName, LinkedPartNamespaceURI))
                         {
                             LinkedPartInformation lpInfo = new LinkedPartInformation();
                             ReadLinkedPartInfo(reader, lpInfo);
@@ -97,7 +97,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
                 {
                     using (XmlReader reader = XmlReader.Create(xamlURI))
                     {
-                        while (reader.ReadToFollowing(LinkedPartNamespace, LinkedPartNamespaceURI))
+                        while (reader.ReadToFollowing(LinkedPartElementName, LinkedPartNamespaceURI))
                         {
                             LinkedPartInformation lpInfo = new LinkedPartInformation();
                             ReadLinkedPartInfo(reader, lpInfo);
@@ -250,7 +250,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
                 using (XmlReader reader = XmlReader.Create(xamlURI))
                 {
                     int lpCount = 0;
-                    while (reader.ReadToFollowing(LinkedPartNamespace, LinkedPartNamespaceURI))
+                    while (reader.ReadToFollowing(LinkedPartElementName, LinkedPartNamespaceURI))
                     {
                         lpCount++;
                         // The first match is the part's own information and a second match means
