@@ -226,7 +226,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
                      */
                     if (!linkedPartInContainerHelper.IsCheckedAlready(containerType, unsupportedParentLpInfo.Name, out containsUnsupportedComponent))
                     {
-                        if (linkedPartInContainerHelper.ContainsUnsupportedComponent((GroupComponent)linkedPartUpdaterData.UpdatedLinkedPart, containerType))
+                        if (linkedPartInContainerHelper.ContainsUnsupportedComponent(linkedPartUpdaterData.UpdatedLinkedPart, containerType))
                         {
                             hasUnsupportedContentInNestedLinkedPart = true;
                                 
@@ -247,11 +247,11 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
                 // raises a warning.
                 needsSaving = true;
 
-                foreach (var expr in linkedPartUpdaterList)
+                foreach (var updater in linkedPartUpdaterList)
                 {
                     try
                     {
-                        expr.Update(linkedPartUpdaterData);
+                        updater.Update(linkedPartUpdaterData);
                     }
                     catch (LinkedPartWarningException e)
                     { 
@@ -389,7 +389,6 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
                     Logger.Instance.Trace("UpdateLinkedParts::UpdateLinkedPart, Total time taken for ( " + lpName + " ): " + actualTimeTaken.TotalMilliseconds.ToString());
                 }
                 GroupComponentHelper.Dispose(lpPanel);
-                lpPanel = null;
             }
 
         }
