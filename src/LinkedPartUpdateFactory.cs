@@ -41,9 +41,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate
                 return new NullQueryLinkedParts();
             }
 
-            ILinkedPartQuery queryLinkedPart = new QueryLinkedParts(lpDirectory);
-
-            return queryLinkedPart;
+            return new QueryLinkedParts(lpDirectory);
         }
 
         /// <summary>
